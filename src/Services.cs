@@ -551,12 +551,12 @@ namespace LorveTec.Core
                     client.Timeout = new TimeSpan(0, 0, TIMEOUT);
                     client.BaseAddress = new Uri(URL);
                     var param = new List<KeyValuePair<string, string>>();
-                    param.Add(new KeyValuePair<string, string>("username", "name"));
+                    param.Add(new KeyValuePair<string, string>("name", "username"));
                     param.Add(new KeyValuePair<string, string>("description", "description"));
-                    param.Add(new KeyValuePair<string, string>(website, "website_url"));
-                    param.Add(new KeyValuePair<string, string>(twitter, "twitter_screen_name"));
-                    param.Add(new KeyValuePair<string, string>(facebook, "facebook_url"));
-                    param.Add(new KeyValuePair<string, string>(youtube, "youtube_url"));
+                    param.Add(new KeyValuePair<string, string>("website_url", website));
+                    param.Add(new KeyValuePair<string, string>("twitter_screen_name", twitter));
+                    param.Add(new KeyValuePair<string, string>("facebook_url", facebook));
+                    param.Add(new KeyValuePair<string, string>("youtube_url", youtube));
                     HttpContent content = new FormUrlEncodedContent(param);
                     var response = await client.PostAsync(requestUrl, content);
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
