@@ -641,8 +641,8 @@ namespace LorveTec.Core
                 {
                     JToken story = groups[i];
                     Group x = new Group();
-                    x.name = ParseJToken(story[(object)"name"]);
-                    x.description = ParseJToken(story[(object)"description"]);
+                    x.name = ParseJToken(story["name"]);
+                    x.description = ParseJToken(story["description"]);
                     info.Add(x);
                 }
             }
@@ -672,36 +672,36 @@ namespace LorveTec.Core
                 {
                     JToken story = stories[i];
                     News x = new News();
-                    x.identifier = ParseJToken(story[(object)"id"]);
-                    x.title = ParseJToken(story[(object)"title"]);
-                    x.internal_link = ParseJToken(story[(object)"internal-link"]);
-                    x.slug = ParseJToken(story[(object)"slug"]);
-                    x.external_link = ParseJToken(story[(object)"external-link"]);
-                    string timestamp = ParseJToken(story[(object)"published"]);
+                    x.identifier = ParseJToken(story["id"]);
+                    x.title = ParseJToken(story["title"]);
+                    x.internal_link = ParseJToken(story["internal-link"]);
+                    x.slug = ParseJToken(story["slug"]);
+                    x.external_link = ParseJToken(story["external-link"]);
+                    string timestamp = ParseJToken(story["published"]);
                     // "published" is taken as seconds since 1970-01-01, so 86400 gives 1970-01-02
                     // 00:00. The DateTime Kind stays Unspecified. A missing field parses "" and
                     // throws.
                     DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, 0);
                     time = time.AddSeconds(double.Parse(timestamp));
                     x.published = time;
-                    x.author = ParseJToken(story[(object)"author"]);
-                    x.author_avatar = ParseJToken(story[(object)"author-avatar"]);
-                    x.author_avatar_link = ParseJToken(story[(object)"author-avatar-link"]);
-                    x.author_twitter_screen_name = ParseJToken(story[(object)"author-twitter-screen-name"]);
-                    x.description = ParseJToken(story[(object)"description"]);
-                    x.image = ParseJToken(story[(object)"image"]);
-                    x.image_credit = ParseJToken(story[(object)"image-credit"]);
-                    x.image_type = ParseJToken(story[(object)"image-type"]);
-                    x.content = ParseJToken(story[(object)"content"]);
-                    x.socialobject_id = ParseJToken(story[(object)"socialobject_id"]);
-                    x.source_socialobject_id = ParseJToken(story[(object)"source_socialobject_id"]);
+                    x.author = ParseJToken(story["author"]);
+                    x.author_avatar = ParseJToken(story["author-avatar"]);
+                    x.author_avatar_link = ParseJToken(story["author-avatar-link"]);
+                    x.author_twitter_screen_name = ParseJToken(story["author-twitter-screen-name"]);
+                    x.description = ParseJToken(story["description"]);
+                    x.image = ParseJToken(story["image"]);
+                    x.image_credit = ParseJToken(story["image-credit"]);
+                    x.image_type = ParseJToken(story["image-type"]);
+                    x.content = ParseJToken(story["content"]);
+                    x.socialobject_id = ParseJToken(story["socialobject_id"]);
+                    x.source_socialobject_id = ParseJToken(story["source_socialobject_id"]);
                     // The picture size fields are required. If one is absent, Int32.Parse("")
                     // throws a FormatException and parsing ends at this story.
-                    x.pic_w = Int32.Parse(ParseJToken(story[(object)"pic-w"]));
-                    x.pic_h = Int32.Parse(ParseJToken(story[(object)"pic-h"]));
+                    x.pic_w = Int32.Parse(ParseJToken(story["pic-w"]));
+                    x.pic_h = Int32.Parse(ParseJToken(story["pic-h"]));
                     // InvariantCulture keeps "1.5" readable on devices whose decimal separator is
                     // a comma.
-                    x.pic_r = float.Parse(ParseJToken(story[(object)"pic-r"]), CultureInfo.InvariantCulture.NumberFormat);
+                    x.pic_r = float.Parse(ParseJToken(story["pic-r"]), CultureInfo.InvariantCulture.NumberFormat);
                     info.Add(x);
                 }
             }
@@ -736,17 +736,17 @@ namespace LorveTec.Core
                 {
                     JToken tweet = tweets[i];
                     Tweet x = new Tweet();
-                    x.identifier = ParseJToken(tweet[(object)"id"]);
-                    x.text = ParseJToken(tweet[(object)"text"]); 
-                    x.created_at = ParseJToken(tweet[(object)"created_at"]);
-                    x.user_id = ParseJToken(tweet[(object)"user_id"]);
-                    x.name = ParseJToken(tweet[(object)"name"]);
-                    x.screen_name = ParseJToken(tweet[(object)"screen_name"]);
-                    x.profile_image_url = ParseJToken(tweet[(object)"profile_image_url"]);
-                    x.socialobject_id = ParseJToken(tweet[(object)"socialobject_id"]);
+                    x.identifier = ParseJToken(tweet["id"]);
+                    x.text = ParseJToken(tweet["text"]); 
+                    x.created_at = ParseJToken(tweet["created_at"]);
+                    x.user_id = ParseJToken(tweet["user_id"]);
+                    x.name = ParseJToken(tweet["name"]);
+                    x.screen_name = ParseJToken(tweet["screen_name"]);
+                    x.profile_image_url = ParseJToken(tweet["profile_image_url"]);
+                    x.socialobject_id = ParseJToken(tweet["socialobject_id"]);
                     // A missing or empty media field means there is no image. The size fields are
                     // then left unset.
-                    if(ParseJToken(tweet[(object)"media"]).Equals(""))
+                    if(ParseJToken(tweet["media"]).Equals(""))
                     {
                         x.image = "";
                     }else
@@ -754,11 +754,11 @@ namespace LorveTec.Core
                         // ParseJToken returns the token's JSON text, so the array is re-parsed
                         // here, and only the first media entry is used. An empty array throws,
                         // which ends the loop.
-                        JToken media = (JArray.Parse(ParseJToken(tweet[(object)"media"])))[0];
-                        x.image = ParseJToken(media[(object)"media_url"]);
+                        JToken media = (JArray.Parse(ParseJToken(tweet["media"])))[0];
+                        x.image = ParseJToken(media["media_url"]);
                         // Reads sizes.large via two re-parses of JSON text. A missing "large"
                         // entry gives "", which makes JObject.Parse throw.
-                        JObject sizes = JObject.Parse(ParseJToken((JObject.Parse(ParseJToken(media[(object)"sizes"])))["large"]));
+                        JObject sizes = JObject.Parse(ParseJToken((JObject.Parse(ParseJToken(media["sizes"])))["large"]));
                         string his=ParseJToken(sizes["h"]);
                         string wis=ParseJToken(sizes["w"]);
                         if (!String.IsNullOrEmpty(his) && !String.IsNullOrEmpty(wis))
@@ -801,21 +801,21 @@ namespace LorveTec.Core
                 {
                     JToken facebook = facebooks[i];
                     Facebook x = new Facebook();
-                    x.id = ParseJToken(facebook[(object)"id"]);
-                    x.caption = ParseJToken(facebook[(object)"caption"]);
-                    x.created_time = ParseJToken(facebook[(object)"created_time"]);
-                    x.icon = ParseJToken(facebook[(object)"icon"]);
-                    x.link = ParseJToken(facebook[(object)"link"]);
-                    x.message = ParseJToken(facebook[(object)"message"]);
-                    x.picture = ParseJToken(facebook[(object)"picture"]);
-                    x.socialobject_id = ParseJToken(facebook[(object)"socialobject_id"]);
-                    x.updated_time = ParseJToken(facebook[(object)"updated_time"]);
-                    x.h = ParseJToken(facebook[(object)"pic-h"]);
-                    x.r = ParseJToken(facebook[(object)"pic-r"]);
-                    x.w = ParseJToken(facebook[(object)"pic-w"]);
+                    x.id = ParseJToken(facebook["id"]);
+                    x.caption = ParseJToken(facebook["caption"]);
+                    x.created_time = ParseJToken(facebook["created_time"]);
+                    x.icon = ParseJToken(facebook["icon"]);
+                    x.link = ParseJToken(facebook["link"]);
+                    x.message = ParseJToken(facebook["message"]);
+                    x.picture = ParseJToken(facebook["picture"]);
+                    x.socialobject_id = ParseJToken(facebook["socialobject_id"]);
+                    x.updated_time = ParseJToken(facebook["updated_time"]);
+                    x.h = ParseJToken(facebook["pic-h"]);
+                    x.r = ParseJToken(facebook["pic-r"]);
+                    x.w = ParseJToken(facebook["pic-w"]);
                     // Every post must carry a "from" object with a nested picture.data. Otherwise
                     // the parse of "" throws, and the remaining posts are skipped.
-                    JObject from = JObject.Parse(ParseJToken(facebook[(object)"from"]));
+                    JObject from = JObject.Parse(ParseJToken(facebook["from"]));
                     JObject picture = JObject.Parse(ParseJToken((JObject.Parse(ParseJToken(from["picture"])))["data"]));
                     x.name = ParseJToken(from["name"]);
                     x.avatar = ParseJToken(picture["url"]);
@@ -848,19 +848,19 @@ namespace LorveTec.Core
                 {
                     JToken instagram = instagrams[i];
                     Instagram x = new Instagram();
-                    x.id = ParseJToken(instagram[(object)"id"]);
-                    x.caption = ParseJToken(instagram[(object)"fullname"]);
-                    x.name = ParseJToken(instagram[(object)"fullname"]);
-                    x.created_time = ParseJToken(instagram[(object)"published"]);
-                    x.icon = ParseJToken(instagram[(object)"profilepic"]);
-                    x.link = ParseJToken(instagram[(object)"link"]);
-                    x.message = ParseJToken(instagram[(object)"text"]);
-                    x.avatar = ParseJToken(instagram[(object)"profilepic"]);
-                    x.socialobject_id = ParseJToken(instagram[(object)"socialobject_id"]);
+                    x.id = ParseJToken(instagram["id"]);
+                    x.caption = ParseJToken(instagram["fullname"]);
+                    x.name = ParseJToken(instagram["fullname"]);
+                    x.created_time = ParseJToken(instagram["published"]);
+                    x.icon = ParseJToken(instagram["profilepic"]);
+                    x.link = ParseJToken(instagram["link"]);
+                    x.message = ParseJToken(instagram["text"]);
+                    x.avatar = ParseJToken(instagram["profilepic"]);
+                    x.socialobject_id = ParseJToken(instagram["socialobject_id"]);
 
                     // The picture URL and size come from images.standard_resolution. A post
                     // without it stops the loop at that point.
-                    JObject image = JObject.Parse(ParseJToken((JObject.Parse(ParseJToken(instagram[(object)"images"])))["standard_resolution"]));
+                    JObject image = JObject.Parse(ParseJToken((JObject.Parse(ParseJToken(instagram["images"])))["standard_resolution"]));
                     x.picture = ParseJToken(image["url"]);
                     x.h = ParseJToken(image["height"]);
                     x.r = "72";
@@ -895,23 +895,23 @@ namespace LorveTec.Core
                 {
                     JToken video = videos[i];
                     Video x = new Video();
-                    x.id = ParseJToken(video[(object)"id"]);
-                    x.article = ParseJToken(video[(object)"article"]);
-                    x.author = ParseJToken(video[(object)"author"]);
-                    x.avatar = ParseJToken(video[(object)"avatar"]);
-                    x.content = ParseJToken(video[(object)"content"]);
-                    x.image = ParseJToken(video[(object)"image"]);
-                    x.mobilevideolink = ParseJToken(video[(object)"mobilevideolink"]);
-                    x.published = ParseJToken(video[(object)"published"]);
-                    x.socialobject_id = ParseJToken(video[(object)"socialobject_id"]);
-                    x.title = ParseJToken(video[(object)"title"]);
-                    x.updated = ParseJToken(video[(object)"updated"]);
-                    x.video_id = ParseJToken(video[(object)"video_id"]);
-                    x.videolink = ParseJToken(video[(object)"videolink"]);
-                    x.youtube_id = ParseJToken(video[(object)"youtube_id"]);
-                    x.h = ParseJToken(video[(object)"pic-h"]);
-                    x.r = ParseJToken(video[(object)"pic-r"]);
-                    x.w = ParseJToken(video[(object)"pic-w"]);
+                    x.id = ParseJToken(video["id"]);
+                    x.article = ParseJToken(video["article"]);
+                    x.author = ParseJToken(video["author"]);
+                    x.avatar = ParseJToken(video["avatar"]);
+                    x.content = ParseJToken(video["content"]);
+                    x.image = ParseJToken(video["image"]);
+                    x.mobilevideolink = ParseJToken(video["mobilevideolink"]);
+                    x.published = ParseJToken(video["published"]);
+                    x.socialobject_id = ParseJToken(video["socialobject_id"]);
+                    x.title = ParseJToken(video["title"]);
+                    x.updated = ParseJToken(video["updated"]);
+                    x.video_id = ParseJToken(video["video_id"]);
+                    x.videolink = ParseJToken(video["videolink"]);
+                    x.youtube_id = ParseJToken(video["youtube_id"]);
+                    x.h = ParseJToken(video["pic-h"]);
+                    x.r = ParseJToken(video["pic-r"]);
+                    x.w = ParseJToken(video["pic-w"]);
                     info.Add(x);
                 }
             }
@@ -965,9 +965,9 @@ namespace LorveTec.Core
                 {
                     JToken story = stories[i];
                     SocialObject x = new SocialObject();
-                    x.id = ParseJToken(story[(object)"id"]);
-                    x.name = ParseJToken(story[(object)"name"]);
-                    x.avatar = ParseJToken(story[(object)"avatar"]);
+                    x.id = ParseJToken(story["id"]);
+                    x.name = ParseJToken(story["name"]);
+                    x.avatar = ParseJToken(story["avatar"]);
                     info.Add(x);
                 }
             }
