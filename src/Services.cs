@@ -64,7 +64,7 @@ namespace LorveTec.Core
                         // Unlike the other fetches, this one accepts any 2xx status, because only
                         // a non-2xx status makes this call throw.
                         response.EnsureSuccessStatusCode();
-                        return DeserializeGroups(await response.Content.ReadAsStringAsync()); ;
+                        return DeserializeGroups(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Group>(); }
                 }
@@ -111,7 +111,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        return DeserializeSocialObject(await response.Content.ReadAsStringAsync()); ;
+                        return DeserializeSocialObject(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<SocialObject>(); }
                 }
@@ -190,9 +190,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseContent = response.Content;
-
-                        return DeserializeNews(await responseContent.ReadAsStringAsync()); ;
+                        return DeserializeNews(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<News>(); }
                 }
@@ -237,8 +235,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseContent = response.Content;
-                        return DeserializeTwitter(await responseContent.ReadAsStringAsync());
+                        return DeserializeTwitter(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Tweet>(); }
                 }
@@ -275,9 +272,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseContent = response.Content;
-
-                        return DeserializeTwitter(await responseContent.ReadAsStringAsync());
+                        return DeserializeTwitter(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Tweet>(); }
                 }
@@ -321,9 +316,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseContent = response.Content;
-
-                        return DeserializeFacebook(await responseContent.ReadAsStringAsync());
+                        return DeserializeFacebook(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Facebook>(); }
                 }
@@ -355,9 +348,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseContent = response.Content;
-
-                        return DeserializeFacebook(await responseContent.ReadAsStringAsync());
+                        return DeserializeFacebook(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Facebook>(); }
                 }
@@ -402,9 +393,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseContent = response.Content;
-
-                        return DeserializeInstagram(await responseContent.ReadAsStringAsync());
+                        return DeserializeInstagram(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Instagram>(); }
                 }
@@ -437,9 +426,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        var responseContent = response.Content;
-
-                        return DeserializeInstagram(await responseContent.ReadAsStringAsync());
+                        return DeserializeInstagram(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Instagram>(); }
                 }
@@ -483,7 +470,7 @@ namespace LorveTec.Core
                     if (response != null && response.StatusCode == HttpStatusCode.OK)
                     {
                         response.EnsureSuccessStatusCode();
-                        return DeserializeVideo(await response.Content.ReadAsStringAsync()); ;
+                        return DeserializeVideo(await response.Content.ReadAsStringAsync());
                     }
                     else { return new List<Video>(); }
                 }
